@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Threading;
 using System.Runtime.InteropServices;
+using System.Management.Automation.Runspaces;
 
 
 namespace VelteTo
@@ -28,6 +29,7 @@ namespace VelteTo
         public static Bitmap redLight;
         public static Bitmap bulletPoint;
 
+        public static Runspace powerShellRunspace;
         public static PSWorkerThread psWorkerThreadObject;
         public static Thread psWorkerThreadHandle;
         public enum ExecuteType { SaveScriptsOnly, All };

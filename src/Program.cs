@@ -29,7 +29,20 @@ namespace VelteTo
                 Globals.powerShellRunspace = RunspaceFactory.CreateRunspace();
                 Globals.powerShellRunspace.Open();
 
-                Application.Run(new Wizard());
+                // The worker must be running before any page queues commands, and pages read the
+                // images in InitializePages.
+                Globals.InitializeImages();
+                Globals.InitializeWorkerThread();
+
+                // This runs before the log file is opened below.
+                Globals.exchangeConfiguration.DetermineExchangeVersion();
+
+                Globals.LogFile.Open();
+                Globals.LogFile.logdisplay = true;
+                Application.Run(new WizardSheet());
+                // This stops only after the form closes, so commands still queued then are discarded.
+                Globals.StopWorkerThread();
+                Globals.LogFile.Close();
             }
             finally
             {
