@@ -333,7 +333,7 @@ namespace VelteTo
 		/// 2010 and 2013 the user's DN must appear among the members of the "Organization
 		/// Management" role group, compared without regard to case. Only a user who passes goes on
 		/// to CheckServerVersions. A user who fails gets an access message, and the log section is
-		/// left without an EndSection call.
+		/// closed as failed.
 		/// </summary>
 		public void VerifyUserPermissions(PSThreadCommand threadCommand)
 		{
@@ -385,6 +385,7 @@ namespace VelteTo
 						}
 					}
 
+					Globals.LogFile.EndSection(false);
 					threadCommand.SendNotification(ErrorInfo.CreateMessage(Properties.Resources.ErrorStringCurrentUserAccessLevel2007, currentUserDN));
 				}
 				else
@@ -411,6 +412,7 @@ namespace VelteTo
 						}
 					}
 					
+					Globals.LogFile.EndSection(false);
 					threadCommand.SendNotification(ErrorInfo.CreateMessage(Properties.Resources.ErrorStringCurrentUserAccessLevel, currentUserDN));
 				}
 			}
@@ -667,7 +669,7 @@ namespace VelteTo
 				}
 				else if (!casArrayList.Load(psConnection))
 				{
-					throw new Exception(psConnection.LastErrorMessage);
+					throw new Exception(casArrayList.LastErrorMessage);
 				}
 
 				Globals.LogFile.EndSection(true);
