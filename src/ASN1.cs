@@ -786,12 +786,12 @@ namespace VelteTo
                         {
                             if (instance.children[i].IsPrivateContext(index))
                             {
-                                instance = instance.children[i];
                                 break;
                             }
                         }
                         if (i == instance.children.Count)
                             return (ASN1.nullInstance);
+                        instance = instance.children[i];
                     }
                 }
                 return (instance);
