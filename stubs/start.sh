@@ -12,7 +12,7 @@ mkdir -p "$key"
 printf '<values>\n<value name="DisplayVersion" type="string">14.3.123.4</value>\n</values>\n' > "$key/values.xml"
 export EXCHANGE_STANDIN_DATA=$run/organization.xml
 sed "s/__MACHINE__/$(uname -n)/g" "$root/stubs/organization.xml" > "$EXCHANGE_STANDIN_DATA"
-certmgr -add -c -m My "$root/stubs/mail.corp.local.pem" > /dev/null
+certmgr -add -c -m My "$root/stubs/mail.corp.local.crt" > /dev/null
 cd "$run"
 if [ -n "$DISPLAY" ]; then
     exec mono "$root/src/bin/Debug/net48/VelteTo.exe"

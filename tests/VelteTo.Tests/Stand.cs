@@ -32,7 +32,7 @@ namespace VelteTo.Tests
 
             X509Store store = new X509Store(StoreName.My, StoreLocation.LocalMachine);
             store.Open(OpenFlags.ReadWrite);
-            store.Add(new X509Certificate2(File.ReadAllBytes(Path.Combine(Root, "stubs/mail.corp.local.pem"))));
+            store.Add(new X509Certificate2(File.ReadAllBytes(Path.Combine(Root, "stubs/mail.corp.local.crt"))));
             store.Close();
         }
 
