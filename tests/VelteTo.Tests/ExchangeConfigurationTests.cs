@@ -90,12 +90,18 @@ namespace VelteTo.Tests
         }
 
         [Fact]
-        public void ReadCASArraySettingsFindsTheArrayOfTheServers()
+        public void ReadCASArraySettingsFindsTheArrayOfTheServersAndReportsWhyALoadFails()
         {
             Stand.Organization();
             ExchangeConfiguration configuration = Stand.Analyzed();
             Assert.Equal("outlook.corp.local", configuration.CASArrayFqdn);
             Assert.Equal(new[] { Environment.MachineName, "CAS2" }, configuration.casArrayList[0].Members);
+
+            Stand.Organization(text => text.Replace("SiteName=\"Default-First-Site-Name\">", "SiteName=\"Default-First-Site-Name\" Members=\"CAS2\">"));
+            Last("ExchangeConnect", Globals.exchangeConfiguration.Connect);
+            ErrorInfo error = Last("ExchangeReadCASArraySettings", Globals.exchangeConfiguration.ReadCASArraySettings).errorInfo;
+            Assert.Equal(Properties.Resources.ErrorStringReadCASArray, error.Message);
+            Assert.Equal(new InvalidCastException().Message, error.DetailedMessage);
         }
 
         [Fact]
