@@ -308,8 +308,8 @@ namespace VelteTo
                     return;
                 }
                 
-                // The limit of four bytes keeps the length within 32 bits. A first byte of 0xFF or
-                // more than 0x7F in the top bit can still shift into a negative int.
+                // The limit of four bytes keeps the length within 32 bits. A first byte with the
+                // top bit set shifts into a negative int, which is refused below.
                 if (lengthEncodingBytes > 4)
                     throw (new Exception("Value lengths encoded in more then four bytes is not supported."));
 
@@ -329,13 +329,16 @@ namespace VelteTo
                     dataSize--;
                     lengthEncodingBytes--;
                 }
+
+                if (valueDataLength < 0)
+                    throw (new Exception("Value lengths beyond 31 bits are not supported."));
             }
         }
 
         /// <summary>
         /// Parses one child starting at dataIndex and adds it before parsing, so a failure part way
         /// through still leaves it in the list. It advances the caller's index and size past the
-        /// child. For an indefinite-length child the caller's position is not advanced here.
+        /// child, up to and including the end marker of an indefinite-length child.
         /// </summary>
         private void ParseNextChild(ref int dataIndex, ref int dataSize)
         {
@@ -373,6 +376,9 @@ namespace VelteTo
 
                 child.valueIndex = dataIndex;
                 child.ParseChildren(dataIndex, dataSize);
+
+                dataIndex += child.valueDataLength + 2;
+                dataSize -= child.valueDataLength + 2;
             }
         }
 
@@ -410,7 +416,7 @@ namespace VelteTo
                     // starts at 10 and dataIndex is 22 after the marker, the length is 22-10-2 =
                     // 10.
                     this.valueDataLength = (dataIndex - this.valueIndex) - 2;
-                    this.encodedDataLength = (dataIndex - this.encodedIndex) + this.valueDataLength;
+                    this.encodedDataLength = dataIndex - this.encodedIndex;
 
                     done = true;
                     break;

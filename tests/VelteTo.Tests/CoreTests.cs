@@ -118,6 +118,22 @@ namespace VelteTo.Tests
         }
 
         [Fact]
+        public void Asn1ReadsNestedIndefiniteLengthsAndRefusesANegativeLength()
+        {
+            // SEQUENCE (indefinite) { SEQUENCE (indefinite) { INTEGER 1 } INTEGER 2 }
+            byte[] data = new byte[] { 0x30, 0x80, 0x30, 0x80, 0x02, 0x01, 0x01, 0x00, 0x00, 0x02, 0x01, 0x02, 0x00, 0x00 };
+            ASN1 root = new ASN1();
+            Assert.True(root.Parse(data));
+            Assert.Equal(2, root.ChildCount);
+            Assert.Equal(new byte[] { 0x30, 0x80, 0x02, 0x01, 0x01, 0x00, 0x00 }, root[0].EncodedData);
+            Assert.Equal(new byte[] { 0x02, 0x01, 0x02 }, root[1].EncodedData);
+            Assert.Equal(10, root.ValueSize);
+            Assert.Equal(data.Length, root.EncodedSize);
+
+            Assert.False(root.Parse(new byte[] { 0x04, 0x84, 0xFF, 0xFF, 0xFF, 0xF0 }));
+        }
+
+        [Fact]
         public void ParseExchangeVersionReadsTheMajorVersionInEachForm()
         {
             Assert.Equal(ExchangeConfiguration.ExchangeVersions.Exchange2007, ExchangeConfiguration.ParseExchangeVersion("8.3.83.6"));
