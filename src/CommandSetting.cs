@@ -133,6 +133,9 @@ namespace VelteTo
     {
         public Pipeline        pipeLine = null;
         private Command         command = null;
+        // Keeps the connection alive while the command runs, so its finalizer cannot dispose the
+        // runspace under the pipeline.
+        private PSConnection    connection = null;
 
         private List<PSResultObject>   resultList = null;
 
@@ -157,6 +160,7 @@ namespace VelteTo
             {
                 Clear();
                 pipeLine = connection.Runspace.CreatePipeline();
+                this.connection = connection;
                 command = new Command(commandeText);
                 pipeLine.Commands.Add(command);
                 resultList = new List<PSResultObject>();

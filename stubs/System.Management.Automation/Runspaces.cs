@@ -90,7 +90,7 @@ namespace System.Management.Automation.Runspaces
         {
             if (stateInfo.state != RunspaceState.Opened)
                 throw new InvalidOperationException("The runspace is not opened.");
-            return new Pipeline(configuration != null && configuration.snapInName != null);
+            return new Pipeline(this, configuration != null && configuration.snapInName != null);
         }
 
         public void Dispose()
@@ -103,10 +103,12 @@ namespace System.Management.Automation.Runspaces
     {
         private CommandCollection commands = new CommandCollection();
         private PipelineReader<object> error = new PipelineReader<object>();
+        private Runspace runspace;
         private bool hasExchangeSnapIn;
 
-        internal Pipeline(bool exchangeSnapIn)
+        internal Pipeline(Runspace owner, bool exchangeSnapIn)
         {
+            runspace = owner;
             hasExchangeSnapIn = exchangeSnapIn;
         }
 
@@ -121,10 +123,13 @@ namespace System.Management.Automation.Runspaces
         }
 
         /// <summary>
-        /// A command that is not there throws; an object that is not found is an error record.
+        /// A closed runspace or a command that is not there throws; an object that is not found is
+        /// an error record.
         /// </summary>
         public Collection<PSObject> Invoke()
         {
+            if (runspace.RunspaceStateInfo.State != RunspaceState.Opened)
+                throw new InvalidOperationException("The runspace is not opened.");
             Collection<PSObject> results = new Collection<PSObject>();
             foreach (Command command in commands)
             {

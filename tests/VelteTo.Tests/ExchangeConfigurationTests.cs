@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Xunit;
 
 namespace VelteTo.Tests
@@ -31,6 +32,22 @@ namespace VelteTo.Tests
             Assert.Equal(Properties.Resources.ErrorSrringPSConnection, error.Message);
             Assert.Contains("Microsoft.Exchange.Management.PowerShell.E2010' is not installed", error.DetailedMessage);
             Assert.Null(Globals.exchangeConfiguration.psConnection);
+
+            // A command outlives a connection that its caller dropped.
+            Stand.Organization();
+            PSCommand command = null;
+            Thread thread = new Thread(() =>
+            {
+                PSConnection connection = new PSConnection();
+                Assert.True(connection.Connect(Globals.exchangeConfiguration.ExchangeSnapinName));
+                command = connection.CreateCommand("Get-ExchangeServer");
+            });
+            thread.Start();
+            thread.Join();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            Assert.True(command.Execute(), command.LastErrorMessage);
+            Assert.Equal(3, command.Count);
         }
 
         [Fact]
