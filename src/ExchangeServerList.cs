@@ -7,7 +7,7 @@ namespace VelteTo
     /// <summary>
     /// Groups settings by server name; one entry per server, matched case-insensitively. After a
     /// failed read, Clear sets the list to null, so Count is 0 and enumeration yields nothing until
-    /// a new instance is made.
+    /// the next read starts a new list.
     /// </summary>
     class ExchangeServerList : IEnumerable
     {
@@ -19,6 +19,8 @@ namespace VelteTo
             try
             {
                 ExchangeSettingsCommand settingsCmdInfo = new ExchangeSettingsCommand(commandInfo);
+                if (serverList == null)
+                    serverList = new List<ExchangeServerInfo>();
 
                 // A failed load aborts the whole read, and the catch below discards every server
                 // gathered so far, including those from earlier successful reads.
@@ -55,8 +57,8 @@ namespace VelteTo
         }
 
         /// <summary>
-        /// Sets the list to null rather than only emptying it, so later ReadCommandSetting calls
-        /// would fail on the Add and return false.
+        /// Sets the list to null rather than only emptying it; the next ReadCommandSetting starts a
+        /// new one.
         /// </summary>
         public void Clear()
         {

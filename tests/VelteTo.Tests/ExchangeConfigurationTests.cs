@@ -73,6 +73,11 @@ namespace VelteTo.Tests
             Assert.Equal("https://mail.corp.local/Autodiscover/Autodiscover.xml", configuration.serverList["CAS2"]["ClientAccessServer"].Uri);
             Assert.Equal(Environment.MachineName + "\\owa (Default Web Site)", configuration.serverList.LocalMachineServerInfo["OWAVirtualDirectory"].Identity);
 
+            // A read that failed (no connection yet) leaves the list usable for the next one.
+            Stand.Organization();
+            Assert.True(Stand.Run("ExchangeReadCommandSettings", Globals.exchangeConfiguration.ReadCommandSettings).Last().CommandFailed);
+            Assert.Equal(2, Stand.Analyzed().serverList.Count);
+
             Stand.Organization(text => text.Replace("__MACHINE__", "CAS3"));
             Last("ExchangeConnect", Globals.exchangeConfiguration.Connect);
             List<PSWorkerCommandNotifier> notes = Stand.Run("ExchangeReadCommandSettings", Globals.exchangeConfiguration.ReadCommandSettings);
