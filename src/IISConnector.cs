@@ -93,7 +93,7 @@ namespace VelteTo
                     // 3 = stopping
                     // 4 = stopped
 
-                    int state = (int)de.Invoke("AppPoolState", null);
+                    int state = (int)de.InvokeGet("AppPoolState");
                     // Any other state value, or any error, gives "unknown".
                     switch (state)
                     {

@@ -159,6 +159,7 @@ namespace VelteTo.Tests
             ExchangeConfiguration configuration = Stand.Analyzed();
             Assert.False(Last("RecycleIISAppPools", configuration.RecycleIISAppPools).CommandFailed);
             Assert.Equal(new[] { "1", "1" }, Stand.Data(data, "IISAppPool", "Recycles"));
+            Assert.Equal("Running", IISConnector.GetApplicationPoolStatus(ExchangeConfiguration.exchangeApplicationPoolName));
 
             File.WriteAllText(data, File.ReadAllText(data).Replace("IISAppPool Server=\"CAS2\"", "IISAppPool Server=\"CAS4\""));
             Assert.Equal(Properties.Resources.ErrorStringRecycleAppPools, Last("RecycleIISAppPools", configuration.RecycleIISAppPools).errorInfo.Message);
