@@ -67,7 +67,7 @@ namespace System.Management.Automation.Runspaces
     public class Runspace : IDisposable
     {
         private RunspaceStateInfo stateInfo = new RunspaceStateInfo();
-        private RunspaceConfiguration configuration;
+        internal RunspaceConfiguration configuration;
 
         internal Runspace(RunspaceConfiguration runspaceConfiguration)
         {
@@ -90,7 +90,7 @@ namespace System.Management.Automation.Runspaces
         {
             if (stateInfo.state != RunspaceState.Opened)
                 throw new InvalidOperationException("The runspace is not opened.");
-            return new Pipeline(this, configuration != null && configuration.snapInName != null);
+            return new Pipeline(this);
         }
 
         public void Dispose()
@@ -104,12 +104,10 @@ namespace System.Management.Automation.Runspaces
         private CommandCollection commands = new CommandCollection();
         private PipelineReader<object> error = new PipelineReader<object>();
         private Runspace runspace;
-        private bool hasExchangeSnapIn;
 
-        internal Pipeline(Runspace owner, bool exchangeSnapIn)
+        internal Pipeline(Runspace owner)
         {
             runspace = owner;
-            hasExchangeSnapIn = exchangeSnapIn;
         }
 
         public CommandCollection Commands
@@ -133,7 +131,7 @@ namespace System.Management.Automation.Runspaces
             Collection<PSObject> results = new Collection<PSObject>();
             foreach (Command command in commands)
             {
-                if (!hasExchangeSnapIn || !Exchange.Run(command, results, error))
+                if (runspace.configuration == null || runspace.configuration.snapInName == null || !Exchange.Run(command, results, error))
                     throw new Exception("The term '" + command.CommandText + "' is not recognized as the name of a cmdlet, function, script file, or operable program.");
             }
             return results;
